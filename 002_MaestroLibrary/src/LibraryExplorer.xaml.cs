@@ -57,6 +57,7 @@ namespace MaestroLibrary
         public LibraryExplorer()
         {
             InitializeComponent();
+            entryCollectionDataGrid.ItemsSource = Library.Instance.MusicLibrary;
         }
 
         private void loadLibraryBtn_Click(object sender, RoutedEventArgs e)
@@ -70,9 +71,7 @@ namespace MaestroLibrary
             if (ofd.ShowDialog() == true)
             {
                 Library.Instance.LoadLibrary(ofd.FileName);
-                // Only loading sets the grid's source. Songs added, merged or removed before the
-                // first load are not shown, and later changes appear only through the collection
-                // already bound.
+                // Loading replaces the library's collection, so the grid is pointed at the new one.
                 entryCollectionDataGrid.ItemsSource = Library.Instance.MusicLibrary;
             }
         }
@@ -148,6 +147,10 @@ namespace MaestroLibrary
                     uri = Library.ExecutingDirectory.MakeRelativeUri(uri);
                     (entryCollectionDataGrid.SelectedItem as Entry).AbsolutePath = ofd.FileName;
                     (entryCollectionDataGrid.SelectedItem as Entry).RelativePath = uri.ToString();
+                    // Entry raises no change notice, so the rows are drawn again to show the new
+                    // paths.
+                    entryCollectionDataGrid.CommitEdit(System.Windows.Controls.DataGridEditingUnit.Row, true);
+                    entryCollectionDataGrid.Items.Refresh();
                 }
             }
         }
