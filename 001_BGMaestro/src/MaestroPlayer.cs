@@ -286,18 +286,28 @@ namespace BGMaestro
             if ((bool)openFileDialog.ShowDialog(this))
             {
                 // Read document
-                playlistStack.Items.Clear();
                 using (XmlTextReader tr = new XmlTextReader(openFileDialog.FileName))
                 {
                     // DTDs are rejected, so a playlist file cannot pull in external entities.
                     tr.DtdProcessing = DtdProcessing.Prohibit;
                     XmlDocument security = new XmlDocument();
-                    security.Load(tr);
+                    try
+                    {
+                        security.Load(tr);
+                    }
+                    catch (XmlException ex)
+                    {
+                        // A file that is not well-formed XML leaves the playlist as it was.
+                        MessageBox.Show("Playlist failed - " + ex.Message);
+                        return;
+                    }
 
                     XmlNode root = security.SelectSingleNode("Playlist");
 
                     if (root != null)
                     {
+                        // Cleared only once the file is known to hold a playlist.
+                        playlistStack.Items.Clear();
                         //load the playlist
                         XmlNodeList entries = root.SelectNodes("Entry");
 
@@ -401,7 +411,7 @@ namespace BGMaestro
         {
             if (System.IO.File.Exists(song.AbsolutePath))
             {
-                LoadSongFromEntry(song);
+                loaded = LoadSongFromEntry(song);
                 maestro.Play();
                 positionTimer.Start();
                 playing = true;
@@ -424,7 +434,7 @@ namespace BGMaestro
             Entry entry = searchResults.SelectedItem as Entry;
             if (entry != null && File.Exists(entry.AbsolutePath))
             {
-                LoadSongFromEntry(entry);
+                loaded = LoadSongFromEntry(entry);
                 maestro.Play();
                 positionTimer.Start();
                 playing = true;
