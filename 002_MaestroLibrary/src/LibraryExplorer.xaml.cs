@@ -70,7 +70,16 @@ namespace MaestroLibrary
             ofd.CheckFileExists = true;
             if (ofd.ShowDialog() == true)
             {
-                Library.Instance.LoadLibrary(ofd.FileName);
+                try
+                {
+                    Library.Instance.LoadLibrary(ofd.FileName);
+                }
+                catch (InvalidOperationException ex)
+                {
+                    // A file that is not a library leaves the library in memory as it was.
+                    MessageBox.Show("Library failed - " + ex.Message);
+                    return;
+                }
                 // Loading replaces the library's collection, so the grid is pointed at the new one.
                 entryCollectionDataGrid.ItemsSource = Library.Instance.MusicLibrary;
             }
@@ -81,7 +90,7 @@ namespace MaestroLibrary
             SaveFileDialog sfd = new SaveFileDialog();
             sfd.Title = "Save Maestro library file";
             sfd.AddExtension = true;
-            sfd.DefaultExt = "Maestro Library|*.msl";
+            sfd.DefaultExt = "msl";
             sfd.Filter = "Maestro Library|*.msl";
             sfd.OverwritePrompt = true;
             if (sfd.ShowDialog() == true)
@@ -100,7 +109,14 @@ namespace MaestroLibrary
             ofd.CheckFileExists = true;
             if (ofd.ShowDialog() == true)
             {
-                Library.Instance.MergeLibrary(ofd.FileName);
+                try
+                {
+                    Library.Instance.MergeLibrary(ofd.FileName);
+                }
+                catch (InvalidOperationException ex)
+                {
+                    MessageBox.Show("Library failed - " + ex.Message);
+                }
             }
         }
 
@@ -239,9 +255,13 @@ namespace MaestroLibrary
 
         private void ProcessDirectoryForFileType(DirectoryInfo dir, string fileType)
         {
-            // AllDirectories searches every subfolder. One unreadable subfolder throws and aborts
-            // this whole pass, but songs added by earlier passes stay.
-            FileInfo[] fisarr = dir.GetFiles(fileType, SearchOption.AllDirectories);
+            // Every subfolder is searched, hidden ones too; a subfolder that cannot be read is
+            // skipped and the rest of the pass goes on.
+            EnumerationOptions options = new EnumerationOptions();
+            options.RecurseSubdirectories = true;
+            options.IgnoreInaccessible = true;
+            options.AttributesToSkip = 0;
+            FileInfo[] fisarr = dir.GetFiles(fileType, options);
             foreach (FileInfo fis in fisarr)
             {
                 Library.Instance.AddSong(fis.FullName);
