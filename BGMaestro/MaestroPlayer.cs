@@ -290,10 +290,10 @@ namespace BGMaestro
                 {
                     // DTDs are rejected, so a playlist file cannot pull in external entities.
                     tr.DtdProcessing = DtdProcessing.Prohibit;
-                    XmlDocument security = new XmlDocument();
+                    XmlDocument document = new XmlDocument();
                     try
                     {
-                        security.Load(tr);
+                        document.Load(tr);
                     }
                     catch (XmlException ex)
                     {
@@ -302,7 +302,7 @@ namespace BGMaestro
                         return;
                     }
 
-                    XmlNode root = security.SelectSingleNode("Playlist");
+                    XmlNode root = document.SelectSingleNode("Playlist");
 
                     if (root != null)
                     {
