@@ -382,12 +382,12 @@ namespace BGMaestro
         private void btnFastForward_Click(object sender, RoutedEventArgs e)
         {
             // Steps by 5 seconds; the result is not clamped to the track bounds.
-            maestro.Position = maestro.Position.Add(TimeSpan.FromSeconds(5));
+            maestro.Position = maestro.Position.Add(fiveSeconds);
         }
 
         private void btnRewind_Click(object sender, RoutedEventArgs e)
         {
-            maestro.Position = maestro.Position.Subtract(TimeSpan.FromSeconds(5));
+            maestro.Position = maestro.Position.Subtract(fiveSeconds);
         }
 
         private void btnEditLibrary_Click(object sender, RoutedEventArgs e)
