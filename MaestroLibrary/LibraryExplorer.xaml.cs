@@ -261,10 +261,10 @@ namespace MaestroLibrary
             options.RecurseSubdirectories = true;
             options.IgnoreInaccessible = true;
             options.AttributesToSkip = 0;
-            FileInfo[] fisarr = dir.GetFiles(fileType, options);
-            foreach (FileInfo fis in fisarr)
+            FileInfo[] files = dir.GetFiles(fileType, options);
+            foreach (FileInfo file in files)
             {
-                Library.Instance.AddSong(fis.FullName);
+                Library.Instance.AddSong(file.FullName);
             }
         }
     }
